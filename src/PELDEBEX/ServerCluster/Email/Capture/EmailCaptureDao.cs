@@ -21,7 +21,7 @@ namespace PELDEBEX.ServerCluster.Email.Capture
 
         public void DeleteBatch(IList<EmailCapture> emailCaptureList)
         {
-            using (global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory)
+            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
             {
                 using (global::NHibernate.ISession session = sessionFactory.OpenSession())
                 {
@@ -69,7 +69,7 @@ namespace PELDEBEX.ServerCluster.Email.Capture
 
         public EmailCapture Sync(EmailCapture emailCapture)
         {
-            using (global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory)
+            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
             {
                 using (global::NHibernate.ISession session = sessionFactory.OpenSession())
                 using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
@@ -85,7 +85,7 @@ namespace PELDEBEX.ServerCluster.Email.Capture
 
         public void Sync(IList<EmailCapture> emailCaptureList)
         {
-            using (global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory)
+            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
             {
                 using (global::NHibernate.ISession session = sessionFactory.OpenSession())
                 using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
@@ -102,7 +102,7 @@ namespace PELDEBEX.ServerCluster.Email.Capture
 
         public void SaveBatch(IList<EmailCapture> emailCaptureList)
         {
-            using (global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory)
+            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
             {
                 using (global::NHibernate.ISession session = sessionFactory.OpenSession())
                 {
@@ -125,7 +125,7 @@ namespace PELDEBEX.ServerCluster.Email.Capture
 
         public void UpdateBatch(IList<EmailCapture> emailCaptureList)
         {
-            using (global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory)
+            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
             {
                 using (global::NHibernate.ISession session = sessionFactory.OpenSession())
                 {
@@ -155,7 +155,7 @@ namespace PELDEBEX.ServerCluster.Email.Capture
             {
                 global::NHibernate.ICriteria criteria = session.CreateCriteria(typeof(EmailCapture));
 
-                criteria.Add(global::NHibernate.Criterion.Restrictions.Eq(StringDecoder.DecodeBase64(""), emailCaptureFolderId));
+                criteria.Add(global::NHibernate.Criterion.Restrictions.Eq(StringDecoder.DecodeBase64("RQBtAGEAaQBsAEMAYQBwAHQAdQByAGUARgBvAGwAZABlAHIASQBkAA=="), emailCaptureFolderId));
 
                 return criteria.SetProjection(global::NHibernate.Criterion.Projections.ProjectionList().Add(global::NHibernate.Criterion.Projections.Count(StringDecoder.DecodeBase64("VABpAG0AZQBzAHQAYQBtAHAA")))).List<int>();
             });
@@ -166,7 +166,7 @@ namespace PELDEBEX.ServerCluster.Email.Capture
                 {
                     global::NHibernate.ICriteria criteria = session.CreateCriteria(typeof(EmailCapture));
 
-                    criteria.Add(global::NHibernate.Criterion.Restrictions.Eq(StringDecoder.DecodeBase64(""), emailCaptureFolderId));
+                    criteria.Add(global::NHibernate.Criterion.Restrictions.Eq(StringDecoder.DecodeBase64("RQBtAGEAaQBsAEMAYQBwAHQAdQByAGUARgBvAGwAZABlAHIASQBkAA=="), emailCaptureFolderId));
 
                     return criteria.SetProjection(global::NHibernate.Criterion.Projections.ProjectionList().Add(global::NHibernate.Criterion.Projections.Max(StringDecoder.DecodeBase64("VABpAG0AZQBzAHQAYQBtAHAA")))).List<DateTime>();
                 });
@@ -181,7 +181,7 @@ namespace PELDEBEX.ServerCluster.Email.Capture
 
         public EmailCapture Find(Guid emailCaptureFolderId, string uidl)
         {
-            using (global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory)
+            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
             {
                 using (global::NHibernate.ISession session = sessionFactory.OpenSession())
                 using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
@@ -197,7 +197,7 @@ namespace PELDEBEX.ServerCluster.Email.Capture
 
         public void DeleteByEmailCaptureFolderId(Guid emailCaptureFolderId)
         {
-            using (global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory)
+            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
             {
                 using (global::NHibernate.ISession session = sessionFactory.OpenSession())
                 {

@@ -1,0 +1,8 @@
+namespace PELDEBEX.ServerCluster.EntityObject
+{
+    public enum DownloadStatus
+    {
+        Downloaded,
+        Deleted
+    }
+}
