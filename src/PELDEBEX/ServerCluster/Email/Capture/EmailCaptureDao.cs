@@ -21,24 +21,21 @@ namespace PELDEBEX.ServerCluster.Email.Capture
 
         public void DeleteBatch(IList<EmailCapture> emailCaptureList)
         {
-            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
+            using (global::NHibernate.ISession session = HibernateTemplate.SessionFactory.OpenSession())
             {
-                using (global::NHibernate.ISession session = sessionFactory.OpenSession())
+                using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
                 {
-                    using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
+                    foreach (EmailCapture emailCapture in emailCaptureList)
                     {
-                        foreach (EmailCapture emailCapture in emailCaptureList)
-                        {
-                            Init(emailCapture);
+                        Init(emailCapture);
 
-                            session.Delete(emailCapture);
-                        }
-
-                        session.Transaction.Commit();
+                        session.Delete(emailCapture);
                     }
 
-                    session.Flush();
+                    session.Transaction.Commit();
                 }
+
+                session.Flush();
             }
         }
 
@@ -69,78 +66,66 @@ namespace PELDEBEX.ServerCluster.Email.Capture
 
         public EmailCapture Sync(EmailCapture emailCapture)
         {
-            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
+            using (global::NHibernate.ISession session = HibernateTemplate.SessionFactory.OpenSession())
+            using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
             {
-                using (global::NHibernate.ISession session = sessionFactory.OpenSession())
-                using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
-                {
-                    EmailCapture saveResult = Sync(session, emailCapture);
+                EmailCapture saveResult = Sync(session, emailCapture);
 
-                    session.Transaction.Commit();
+                session.Transaction.Commit();
 
-                    return saveResult;
-                }
+                return saveResult;
             }
         }
 
         public void Sync(IList<EmailCapture> emailCaptureList)
         {
-            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
+            using (global::NHibernate.ISession session = HibernateTemplate.SessionFactory.OpenSession())
+            using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
             {
-                using (global::NHibernate.ISession session = sessionFactory.OpenSession())
-                using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
+                foreach (EmailCapture emailCapture in emailCaptureList)
                 {
-                    foreach (EmailCapture emailCapture in emailCaptureList)
-                    {
-                        Sync(session, emailCapture);
-                    }
-
-                    session.Transaction.Commit();
+                    Sync(session, emailCapture);
                 }
+
+                session.Transaction.Commit();
             }
         }
 
         public void SaveBatch(IList<EmailCapture> emailCaptureList)
         {
-            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
+            using (global::NHibernate.ISession session = HibernateTemplate.SessionFactory.OpenSession())
             {
-                using (global::NHibernate.ISession session = sessionFactory.OpenSession())
+                using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
                 {
-                    using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
+                    foreach (EmailCapture emailCapture in emailCaptureList)
                     {
-                        foreach (EmailCapture emailCapture in emailCaptureList)
-                        {
-                            Init(emailCapture);
+                        Init(emailCapture);
 
-                            session.Save(emailCapture);
-                        }
-
-                        session.Transaction.Commit();
+                        session.Save(emailCapture);
                     }
 
-                    session.Flush();
+                    session.Transaction.Commit();
                 }
+
+                session.Flush();
             }
         }
 
         public void UpdateBatch(IList<EmailCapture> emailCaptureList)
         {
-            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
+            using (global::NHibernate.ISession session = HibernateTemplate.SessionFactory.OpenSession())
             {
-                using (global::NHibernate.ISession session = sessionFactory.OpenSession())
+                using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
                 {
-                    using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
+                    foreach (EmailCapture emailCapture in emailCaptureList)
                     {
-                        foreach (EmailCapture emailCapture in emailCaptureList)
-                        {
-                            session.Replicate(emailCapture, global::NHibernate.ReplicationMode.Overwrite);
-                        }
-
-                        session.Transaction.Commit();
+                        session.Replicate(emailCapture, global::NHibernate.ReplicationMode.Overwrite);
                     }
 
-                    session.Flush();
+                    session.Transaction.Commit();
                 }
+
+                session.Flush();
             }
         }
 
@@ -181,39 +166,33 @@ namespace PELDEBEX.ServerCluster.Email.Capture
 
         public EmailCapture Find(Guid emailCaptureFolderId, string uidl)
         {
-            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
+            using (global::NHibernate.ISession session = HibernateTemplate.SessionFactory.OpenSession())
+            using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
             {
-                using (global::NHibernate.ISession session = sessionFactory.OpenSession())
-                using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
-                {
-                    EmailCapture findResult = Find(session, emailCaptureFolderId, uidl);
+                EmailCapture findResult = Find(session, emailCaptureFolderId, uidl);
 
-                    session.Transaction.Commit();
+                session.Transaction.Commit();
 
-                    return findResult;
-                }
+                return findResult;
             }
         }
 
         public void DeleteByEmailCaptureFolderId(Guid emailCaptureFolderId)
         {
-            global::NHibernate.ISessionFactory sessionFactory = this.HibernateTemplate.SessionFactory;
+            using (global::NHibernate.ISession session = HibernateTemplate.SessionFactory.OpenSession())
             {
-                using (global::NHibernate.ISession session = sessionFactory.OpenSession())
+                using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
                 {
-                    using (global::NHibernate.ITransaction transaction = session.BeginTransaction())
-                    {
-                        string hql = string.Format(StringDecoder.DecodeBase64("ZABlAGwAZQB0AGUAIABmAHIAbwBtACAARQBtAGEAaQBsAEMAYQBwAHQAdQByAGUAIABFAEgASQAgAHcAaABlAHIAZQAgAEUASABJAC4ARQBtAGEAaQBsAEMAYQBwAHQAdQByAGUARgBvAGwAZABlAHIASQBkACAAPQAnAHsAMAB9ACcA"), emailCaptureFolderId.ToString().ToLower());
+                    string hql = string.Format(StringDecoder.DecodeBase64("ZABlAGwAZQB0AGUAIABmAHIAbwBtACAARQBtAGEAaQBsAEMAYQBwAHQAdQByAGUAIABFAEgASQAgAHcAaABlAHIAZQAgAEUASABJAC4ARQBtAGEAaQBsAEMAYQBwAHQAdQByAGUARgBvAGwAZABlAHIASQBkACAAPQAnAHsAMAB9ACcA"), emailCaptureFolderId.ToString().ToLower());
 
-                        global::NHibernate.IQuery query = session.CreateQuery(hql);
+                    global::NHibernate.IQuery query = session.CreateQuery(hql);
 
-                        query.ExecuteUpdate();
+                    query.ExecuteUpdate();
 
-                        session.Transaction.Commit();
-                    }
-
-                    session.Flush();
+                    session.Transaction.Commit();
                 }
+
+                session.Flush();
             }
         }
 
