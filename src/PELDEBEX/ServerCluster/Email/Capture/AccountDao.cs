@@ -61,11 +61,9 @@ namespace PELDEBEX.ServerCluster.Email.Capture
 
         public IList<Account> LoadAll(Guid userId)
         {
-            List<Account> query = (from account in GetQueryable()
-                                   where account.UserId == userId
-                                   select account).ToList<Account>();
-
-            return query;
+            return (from account in GetQueryable()
+                    where account.UserId == userId
+                    select account).ToList<Account>();
         }
 
         public Account FindByEmailAddress(string emailAddress)

@@ -50,18 +50,14 @@ namespace PELDEBEX.ServerCluster.Email.Capture
         {
             string hql = string.Format(StringDecoder.DecodeBase64("ZgByAG8AbQAgAEUAbQBhAGkAbABDAGEAcAB0AHUAcgBlACAARQBIAEkAIAB3AGgAZQByAGUAIABFAEgASQAuAEUAbQBhAGkAbABDAGEAcAB0AHUAcgBlAEYAbwBsAGQAZQByAEkAZAAgAD0AIAAnAHsAMAB9ACcAIABhAG4AZAAgAEUASABJAC4AVABpAG0AZQBzAHQAYQBtAHAAIAA+AD0AIAA/AA=="), emailCaptureFolderId.ToString().ToLower());
 
-            IList<EmailCapture> emailCaptureList = HibernateTemplate.Find<EmailCapture>(hql, timestamp);
-
-            return emailCaptureList;
+            return HibernateTemplate.Find<EmailCapture>(hql, timestamp);
         }
 
         public IList<EmailCapture> LoadAll(Guid emailCaptureFolderId)
         {
             string hql = string.Format(StringDecoder.DecodeBase64("ZgByAG8AbQAgACAARQBtAGEAaQBsAEMAYQBwAHQAdQByAGUAIABFAEgASQAgAHcAaABlAHIAZQAgAEUASABJAC4ARQBtAGEAaQBsAEMAYQBwAHQAdQByAGUARgBvAGwAZABlAHIASQBkACAAPQAgACcAewAwAH0AJwA="), emailCaptureFolderId.ToString().ToLower());
 
-            IList<EmailCapture> emailCaptureList = HibernateTemplate.Find<EmailCapture>(hql);
-
-            return emailCaptureList;
+            return HibernateTemplate.Find<EmailCapture>(hql);
         }
 
         public EmailCapture Sync(EmailCapture emailCapture)
